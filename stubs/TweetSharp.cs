@@ -38,8 +38,8 @@ namespace TweetSharp
 
     public class GetUserProfileOptions
     {
-        public bool? SkipStatus { get; set; }
-        public bool? IncludeEntities { get; set; }
+        public bool SkipStatus { get; set; }
+        public bool IncludeEntities { get; set; }
     }
 
     public class SendTweetWithMediaOptions
@@ -105,15 +105,11 @@ namespace TweetSharp
         // Returns null when no profile comes back.
         public TwitterUser GetUserProfile(GetUserProfileOptions options)
         {
-            Dictionary<string, string> parameters = new Dictionary<string, string>();
-            if (options.SkipStatus.HasValue)
+            Dictionary<string, string> parameters = new Dictionary<string, string>
             {
-                parameters["skip_status"] = options.SkipStatus.Value ? "true" : "false";
-            }
-            if (options.IncludeEntities.HasValue)
-            {
-                parameters["include_entities"] = options.IncludeEntities.Value ? "true" : "false";
-            }
+                { "skip_status", options.SkipStatus ? "true" : "false" },
+                { "include_entities", options.IncludeEntities ? "true" : "false" }
+            };
 
             HttpResponseMessage response = this.Send(HttpMethod.Get, "/1.1/account/verify_credentials.json", parameters, this.token, this.tokenSecret, null);
             if (!response.IsSuccessStatusCode)
