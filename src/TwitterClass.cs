@@ -39,6 +39,7 @@ namespace ValvoLio.Share
             }
             catch (Exception)
             {
+                MessageBox.Show(Window.GetWindow(wb), "Twitter sign-in failed.");
             }
             
         }
@@ -70,11 +71,21 @@ namespace ValvoLio.Share
                             LoginSucceed(this.userName);
                         }
                     });
+                    return;
                 }
             }
             catch (Exception)
             {
             }
+
+            // The exchange or the profile fetch failed: show the window hidden for the PIN step
+            // again and say so.
+            Application.Current.Dispatcher.Invoke((Action)delegate
+            {
+                Window window = Window.GetWindow(this.webBrowser);
+                window.Visibility = Visibility.Visible;
+                MessageBox.Show(window, "Twitter sign-in failed.");
+            });
         }
 
         public override void WebLogin_Navigated(object sender, NavigationEventArgs e)
