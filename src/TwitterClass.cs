@@ -19,7 +19,7 @@ namespace ValvoLio.Share
 
         private TwitterService service;
         private OAuthRequestToken requestToken;
-        private OAuthAccessToken accesToken;
+        private OAuthAccessToken accessToken;
 
         public override void Initialize(WebBrowser wb)
         {
@@ -50,7 +50,7 @@ namespace ValvoLio.Share
             {
                 if (null != token)
                 {
-                    accesToken = token;
+                    accessToken = token;
                     service.AuthenticateWith(token.Token, token.TokenSecret);
                     TwitterUser user = service.GetUserProfile(new GetUserProfileOptions { SkipStatus = false, IncludeEntities = false });
                     // If no profile comes back, userName keeps its earlier value.

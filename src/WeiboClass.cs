@@ -12,7 +12,7 @@ namespace ValvoLio.Share
     public class WeiboClass : SocialMediaClass
     {
         private string AppKey = "YOUR_WEIBO_APP_KEY";
-        private string AppSecrect = "YOUR_WEIBO_APP_SECRET";
+        private string AppSecret = "YOUR_WEIBO_APP_SECRET";
         private string CallbackUrl = "http://www.weibo.com";
         private OAuth o;
 
@@ -22,7 +22,7 @@ namespace ValvoLio.Share
             {
                 this.webBrowser = wb;
 
-                o = new OAuth(AppKey, AppSecrect, CallbackUrl);
+                o = new OAuth(AppKey, AppSecret, CallbackUrl);
 
                 string url = o.GetAuthorizeURL();
                 dynamic doc = webBrowser.Document;
@@ -40,11 +40,11 @@ namespace ValvoLio.Share
                 // The redirect to CallbackUrl carries the authorization code in its address.
                 if (e.Uri.AbsoluteUri.Contains("code="))
                 {
-                    // url[1] is the text after the first code=; if nothing follows it the index
+                    // parts[1] is the text after the first code=; if nothing follows it the index
                     // throws and the catch ends the login.
-                    var url = e.Uri.AbsoluteUri.Split(new string[] { "code=" }, StringSplitOptions.RemoveEmptyEntries);
+                    var parts = e.Uri.AbsoluteUri.Split(new string[] { "code=" }, StringSplitOptions.RemoveEmptyEntries);
                     // Stores the access token in o, which Share later reuses through a new Client.
-                    o.GetAccessTokenByAuthorizationCode(url[1]);
+                    o.GetAccessTokenByAuthorizationCode(parts[1]);
 
                     var c = new Client(o);
 
