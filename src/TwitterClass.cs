@@ -115,7 +115,6 @@ namespace ValvoLio.Share
                 if (e.Uri.AbsoluteUri.Contains("authorize") && !e.Uri.AbsoluteUri.Contains("authorize?"))
                 {
                     HTMLDocument doc = ((System.Windows.Controls.WebBrowser)sender).Document as HTMLDocument;
-                    var ss = doc.documentElement.innerHTML;
                     var elmColl = doc.getElementsByTagName("code");
 
                     // The PIN is taken only when the page holds exactly one code element;

@@ -25,7 +25,6 @@ namespace ValvoLio.Share
                 o = new OAuth(AppKey, AppSecret, CallbackUrl);
 
                 string url = o.GetAuthorizeURL();
-                dynamic doc = webBrowser.Document;
                 webBrowser.Navigate(url);
             }
             catch (Exception)

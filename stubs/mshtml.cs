@@ -7,15 +7,11 @@ namespace mshtml
 {
     public interface HTMLDocument
     {
-        IHTMLElement documentElement { get; }
-
         IHTMLElementCollection getElementsByTagName(string v);
     }
 
     public interface IHTMLElement
     {
-        string innerHTML { get; }
-
         string innerText { get; }
     }
 
